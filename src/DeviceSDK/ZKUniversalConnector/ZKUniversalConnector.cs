@@ -66,6 +66,22 @@ namespace ZKUniversalConnector
             _timerBufferInterval = 30000;
 
             _kspIdDevRelations = new Hashtable();
+
+            _zk.OnFinger += axCZKEM1_OnFinger;
+            _zk.OnVerify += axCZKEM1_OnVerify;
+            _zk.OnAttTransactionEx += axCZKEM1_OnAttTransactionEx;
+            _zk.OnAttTransaction += axCZKEM1_OnAttTransaction;
+            _zk.OnFingerFeature += axCZKEM1_OnFingerFeature;
+            _zk.OnEnrollFingerEx += axCZKEM1_OnEnrollFingerEx;
+            _zk.OnDeleteTemplate += axCZKEM1_OnDeleteTemplate;
+            _zk.OnNewUser += axCZKEM1_OnNewUser;
+            _zk.OnHIDNum += axCZKEM1_OnHIDNum;
+            _zk.OnAlarm += axCZKEM1_OnAlarm;
+            _zk.OnDoor += axCZKEM1_OnDoor;
+            _zk.OnEmptyCard += axCZKEM1_OnEmptyCard;
+            _zk.OnWriteCard += axCZKEM1_OnWriteCard;
+            _zk.OnKeyPress += axCZKEM1_OnKeyPress;
+            _zk.OnEnrollFinger += axCZKEM1_OnEnrollFinger;
         }
         #endregion
 
@@ -212,6 +228,7 @@ namespace ZKUniversalConnector
                     result = true;
                     _connected = true;
                     Connected = true;
+                    _zk.RegEvent(MachineNumber, 65535);
                     GetBiometricType();
                     return result;
                 }
@@ -278,6 +295,7 @@ namespace ZKUniversalConnector
             try
             {
                 _zk.Disconnect();
+                _connected = false;
                 return true;
             }
             catch (Exception)
