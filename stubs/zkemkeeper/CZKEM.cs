@@ -166,7 +166,8 @@ namespace zkemkeeper
         public bool GetDeviceInfo(int machineNumber, int info, ref int value)
         {
             int v;
-            if (!Online() || !DeviceInfo.TryGetValue(info, out v)) return Fail(_connected ? ErrorBadArgument : ErrorNotConnected);
+            if (!Online()) return false;
+            if (!DeviceInfo.TryGetValue(info, out v)) return Fail(ErrorBadArgument);
             value = v;
             return true;
         }
@@ -401,7 +402,8 @@ namespace zkemkeeper
         public bool GetUserFaceStr(int machineNumber, string enrollNumber, int faceIndex, ref string template, ref int length)
         {
             string face;
-            if (!Online() || !Faces.TryGetValue(enrollNumber + ":" + faceIndex, out face)) return Fail(_connected ? ErrorNoData : ErrorNotConnected);
+            if (!Online()) return false;
+            if (!Faces.TryGetValue(enrollNumber + ":" + faceIndex, out face)) return Fail(ErrorNoData);
             template = face;
             length = face.Length;
             return true;
@@ -467,7 +469,8 @@ namespace zkemkeeper
 
         public bool SSR_GetGeneralLogData(int machineNumber, out string enrollNumber, out int verifyMode, out int inOutMode, out int year, out int month, out int day, out int hour, out int minute, out int second, ref int workCode)
         {
-            AttRecord r = _connected && _logCursor.Count > 0 ? _logCursor.Dequeue() : new AttRecord { EnrollNumber = string.Empty };
+            bool found = Online() && (_logCursor.Count > 0 || Fail(ErrorNoData));
+            AttRecord r = found ? _logCursor.Dequeue() : new AttRecord();
             enrollNumber = r.EnrollNumber;
             verifyMode = r.VerifyMode;
             inOutMode = r.InOutMode;
@@ -478,7 +481,7 @@ namespace zkemkeeper
             minute = r.Time.Minute;
             second = r.Time.Second;
             workCode = r.WorkCode;
-            return r.EnrollNumber.Length > 0 || Fail(_connected ? ErrorNoData : ErrorNotConnected);
+            return found;
         }
 
         public bool ClearGLog(int machineNumber)
@@ -491,7 +494,9 @@ namespace zkemkeeper
         public bool DeleteAttlogBetweenTheDate(int machineNumber, string startTime, string endTime)
         {
             DateTime start = ParseTime(startTime), end = ParseTime(endTime);
-            return Online() && Log.RemoveAll(r => r.Time >= start && r.Time <= end) >= 0;
+            if (!Online()) return false;
+            Log.RemoveAll(r => r.Time >= start && r.Time <= end);
+            return true;
         }
 
         static DateTime ParseTime(string time)
