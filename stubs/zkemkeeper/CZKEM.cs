@@ -38,13 +38,13 @@ namespace zkemkeeper
         public readonly Dictionary<string, string> SysOptions = new Dictionary<string, string> { { "BiometricType", "011000001" }, { "~PIN2Width", "9" } };
         public readonly Dictionary<int, int> DeviceInfo = new Dictionary<int, int> { { 2, 1 } }; //2: machine number
         public string Firmware = "Ver 6.60 stand-in", Product = "ZK stand-in", Mode = "idle";
-        public int DoorUnlockedSeconds, CommPassword;
+        public int DoorUnlockedSeconds, CommKey; //CommKey: the terminal's communication password, 0 for none
         public bool DeviceEnabled = true;
         public TimeSpan ClockOffset;
         public DateTime Now { get { return DateTime.Now + ClockOffset; } }
 
         bool _connected;
-        int _eventMask, _lastError;
+        int _eventMask, _lastError, _commPassword;
         string _cardBuffer = string.Empty;
         Queue<string> _userCursor = new Queue<string>();
         Queue<AttRecord> _logCursor = new Queue<AttRecord>();
@@ -109,7 +109,7 @@ namespace zkemkeeper
         public bool Connect_Net(string ip, int port)
         {
             System.Net.IPAddress address;
-            _connected = System.Net.IPAddress.TryParse(ip, out address);
+            _connected = System.Net.IPAddress.TryParse(ip, out address) && _commPassword == CommKey;
             return _connected || Fail(ErrorNotConnected);
         }
 
@@ -121,7 +121,7 @@ namespace zkemkeeper
 
         public bool SetCommPassword(int commKey)
         {
-            CommPassword = commKey;
+            _commPassword = commKey;
             return true;
         }
 

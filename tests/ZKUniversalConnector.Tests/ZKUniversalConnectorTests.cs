@@ -63,6 +63,10 @@ namespace ZKUniversalConnector.Tests
             string log = Log(() => Assert.False(bad.ConnectEthernet()));
             Assert.Contains("Error ConnectEthernet: -1", log);
             Assert.False(bad.CheckConnect());
+
+            ZKUniversalConnector withPassword = new ZKUniversalConnector("2", "Gate", "Side door", 123, "127.0.0.1", 4370, true, 1, true, true, false, "SN2", false, false, false, false, 0);
+            withPassword._zk.CommKey = 123;
+            Assert.True(withPassword.ConnectEthernet());
         }
 
         [Fact]
@@ -289,13 +293,14 @@ namespace ZKUniversalConnector.Tests
             terminal.Verify("99", 1, 0);
             terminal.PlaceFinger(80);
             terminal.ShowCard(1234);
+            terminal.ShowCard(unchecked((int)3000000000u));
 
             DeviceConnVerifyEventArgs ana = verified.Single();
             Assert.Equal(new[] { 1, 1, 2 }, new[] { ana.EnrollNumber, ana.VerifyMethod, ana.AttState });
             AssertNear(DateTime.Now, ana.TimeOccurred);
             Assert.Single(refused);
             Assert.Equal(new[] { 80 }, scores);
-            Assert.Equal(new uint[] { 1234 }, cards);
+            Assert.Equal(new uint[] { 1234, 3000000000u }, cards);
         }
 
         [Fact]

@@ -164,7 +164,7 @@ namespace ZKUniversalConnector
         void axCZKEM1_OnHIDNum(int iCardNumber)
         {
             LogMessage("axCZKEM1_OnHIDNum, iCardNumber: " + iCardNumber);
-            RFIDCardVerify(this, new RFIDCardVerifyEventArgs(_idDevice, _name, _ip, Convert.ToUInt32(iCardNumber)));
+            RFIDCardVerify(this, new RFIDCardVerifyEventArgs(_idDevice, _name, _ip, unchecked((uint)iCardNumber)));
         }
 
         void axCZKEM1_OnAlarm(int iAlarmType, int iEnrollNumber, int iVerified)
@@ -223,6 +223,10 @@ namespace ZKUniversalConnector
             bool result = false;
             try
             {
+                if (_password != 0)
+                {
+                    _zk.SetCommPassword(_password);
+                }
                 if (_zk.Connect_Net(_ip, _port))
                 {
                     result = true;
