@@ -12,9 +12,9 @@ namespace ZKUniversalConnector.Tests
     public class ZKUniversalConnectorTests
     {
         #region Helpers
-        static ZKUniversalConnector Create(string ip)
+        static ZKUniversalConnector Create(string ip, int password = 0)
         {
-            return new ZKUniversalConnector("1", "Lobby", "Main door", 0, ip, 4370, true, 1, true, true, false, "SN1", false, false, false, false, 0);
+            return new ZKUniversalConnector("1", "Lobby", "Main door", password, ip, 4370, true, 1, true, true, false, "SN1", false, false, false, false, 0);
         }
 
         static ZKUniversalConnector Connect()
@@ -64,7 +64,7 @@ namespace ZKUniversalConnector.Tests
             Assert.Contains("Error ConnectEthernet: -1", log);
             Assert.False(bad.CheckConnect());
 
-            ZKUniversalConnector withPassword = new ZKUniversalConnector("2", "Gate", "Side door", 123, "127.0.0.1", 4370, true, 1, true, true, false, "SN2", false, false, false, false, 0);
+            ZKUniversalConnector withPassword = Create("127.0.0.1", 123);
             withPassword._zk.CommKey = 123;
             Assert.True(withPassword.ConnectEthernet());
         }
