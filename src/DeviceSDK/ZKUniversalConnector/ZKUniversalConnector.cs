@@ -628,15 +628,15 @@ namespace ZKUniversalConnector
         }
 
         /// <summary>
-        /// Method used to dllset the info of the user.
+        /// Method used to set the info of the user.
         /// </summary>
         /// <param name="dwEnrollNumber">User Id.</param>
         /// <param name="name">Name of the user.</param>
         /// <param name="password">Password of the user.</param>
-        /// <param name="privilege">Privilege do be dllset for the user.</param>
+        /// <param name="privilege">Privilege to be set for the user.</param>
         /// <param name="enabled">Enable the user.</param>
         /// <param name="RFIDCardnumber">RFID Number od the user.</param>
-        /// <returns>True - User dllset successfully.
+        /// <returns>True - User set successfully.
         ///         False - Device can't register the user.</returns>
         public override bool SetUserInfo(int dwEnrollNumber, string name, string password, int privilege, bool enabled, string RFIDCardnumber, string startTime, string endTime)
         {
@@ -1101,7 +1101,7 @@ namespace ZKUniversalConnector
         }
 
         /// <summary>
-        /// Method used to dllset the timezones of the devices.
+        /// Method used to set the timezones of the devices.
         /// </summary>
         /// <param name="enrollNumber">User Id.</param>
         /// <param name="timeZoneIds">timeZoneIds.</param>
@@ -1187,12 +1187,12 @@ namespace ZKUniversalConnector
         }
 
         /// <summary>
-        /// Method used to dllset the timezone of the group.
+        /// Method used to set the timezone of the group.
         /// </summary>
         /// <param name="groupId">Group Id</param>
         /// <param name="timeZoneIds">timeZoneIds.</param>
         /// <returns>True - Set with a success.
-        ///         False - Not possible dllset the timezone to the groups.</returns>
+        ///         False - Not possible set the timezone to the groups.</returns>
         public override bool SetGroupTZ(int groupId, ArrayList timeZoneIds)
         {
             ArrayList ids = new ArrayList();
@@ -1252,12 +1252,12 @@ namespace ZKUniversalConnector
         }
 
         /// <summary>
-        /// Method used to dllset the timezone to the devices.
+        /// Method used to set the timezone to the devices.
         /// </summary>
         /// <param name="timeZoneNumber">Number of the timezone.</param>
         /// <param name="weekTimeZone">Week timezone,</param>
-        /// <returns>True - dllset with success.
-        ///          False - Not possible dllset the timezone.</returns>
+        /// <returns>True - Set with success.
+        ///          False - Not possible set the timezone.</returns>
         public override bool SetTZInfo(int timeZoneNumber, Hashtable weekTimeZone)
         {
             int timeZone = timeZoneNumber * 3 - 2;
