@@ -96,7 +96,7 @@ namespace ZKUniversalConnector
             LogMessage("axCZKEM1_OnVerify, iUserID: " + iUserID);
             if (iUserID == -1)
             {
-                DateTime timeOccurred = DateTime.Now; ;
+                DateTime timeOccurred = DateTime.Now;
                 UserNotVerify(this, new DeviceConnNotVerifyEventArgs(_idDevice, _name, _ip, timeOccurred));
             }
         }
@@ -246,7 +246,7 @@ namespace ZKUniversalConnector
                     return result;
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 _lastError = LastError.connectingSdkDll;
                 _lastErrorString = GetStringFromLastError();
@@ -495,13 +495,6 @@ namespace ZKUniversalConnector
                     dtLocalDtt = dtLocalDtt.AddHours(timeZoneGMT - offset.Hours);
                 }
 
-
-                int iSetYear = Convert.ToInt32(dtLocalDtt.Year.ToString());
-                int iSetMonth = Convert.ToInt32(dtLocalDtt.Month.ToString());
-                int iSetDay = Convert.ToInt32(dtLocalDtt.Day.ToString());
-                int iSetHour = Convert.ToInt32(dtLocalDtt.Hour.ToString());
-                int iSetMinute = Convert.ToInt32(dtLocalDtt.Minute.ToString());
-                int iSetSecond = Convert.ToInt32(dtLocalDtt.Second.ToString());
 
                 bool result = false;
                 if (_zk.SetDeviceTime2(MachineNumber, dtLocalDtt.Year, dtLocalDtt.Month, dtLocalDtt.Day,
@@ -916,7 +909,6 @@ namespace ZKUniversalConnector
                     int dwMinute = -1;
                     int dwSecond = -1;
                     int dwWorkCode = -1;
-                    int index = 5;
 
                     //fill the table with data from machine
                     while (_zk.SSR_GetGeneralLogData(MachineNumber, out dwEnrollNumber, out dwVerifyMode, out dwInOutMode, out dwYear,
@@ -1429,7 +1421,6 @@ namespace ZKUniversalConnector
                                 for (int i = 0; i < 10; i++)
 	                            {
 		                            int iFlag = 0;
-		                            iFlag = 0;
                                     try
                                     {
                                         if (_zk.GetUserTmpExStr(MachineNumber, sDwEnrollNumber1, i, out iFlag, out tmpData, out tmpLength))
@@ -1437,7 +1428,7 @@ namespace ZKUniversalConnector
                                             auxFingerTable.Rows.Add(i, tmpData, tmpLength, new byte[0]);
                                         }
                                     }
-                                    catch (Exception exc)
+                                    catch (Exception)
                                     {
                                     }
                                 }
@@ -1449,7 +1440,7 @@ namespace ZKUniversalConnector
                                 string faceData = string.Empty;
                                 int faceLenght = -1;
                                 int faceIndex = 50;
-                                if (_zk.GetUserFaceStr(MachineNumber, sDwEnrollNumber1.ToString(), faceIndex, ref faceData, ref faceLenght))
+                                if (_zk.GetUserFaceStr(MachineNumber, sDwEnrollNumber1, faceIndex, ref faceData, ref faceLenght))
                                 {
                                     this.LogMessage("GetUserFaceStr, dwEnrollNumber: " + sDwEnrollNumber1);
                                     facesTable.Rows.Add(faceIndex, faceData, faceLenght, new byte[0]);
@@ -1461,7 +1452,7 @@ namespace ZKUniversalConnector
                             if (getPalm)
                             {
                                 List<BioTemplate> bioTempleteList = new List<BioTemplate>();
-                                List<string> list = sta_batchDownloadBioTemplates(8, sDwEnrollNumber1.ToString());
+                                List<string> list = sta_batchDownloadBioTemplates(8, sDwEnrollNumber1);
                                 for (int i = 0; i < list.Count; i++)
                                 {
                                     string[] lines = list[i].Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
