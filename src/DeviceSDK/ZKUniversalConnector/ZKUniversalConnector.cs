@@ -659,7 +659,7 @@ namespace ZKUniversalConnector
                 string sPassword = string.Empty;
                 int iPrivilege = -1;
                 Boolean enabled = false;
-                string sUserID = string.Empty;
+                string sCardNumber = string.Empty;
                 _zk.EnableDevice(MachineNumber, false);
                 if (_zk.SSR_GetUserInfo(MachineNumber, dwEnrollNumber.ToString(), out sName, out sPassword, out iPrivilege, out enabled))
                 {
@@ -676,10 +676,10 @@ namespace ZKUniversalConnector
                         }
                     }
                     //Get card
-                    _zk.GetStrCardNumber(out sUserID);
-                    if (sUserID.Equals("0"))
+                    _zk.GetStrCardNumber(out sCardNumber);
+                    if (sCardNumber.Equals("0"))
                     {
-                        sUserID = "";
+                        sCardNumber = "";
                     }
                     //Get face                
                     DataTable facesTable = AccessUtils.AccessUtils.GenerateFacesTable();
@@ -691,7 +691,7 @@ namespace ZKUniversalConnector
                         facesTable.Rows.Add(faceIndex, faceTemplate, faceLenght, new byte[0]);
                     }
 
-                    table.Rows.Add(dwEnrollNumber.ToString(), sName, sPassword, iPrivilege, enabled, sUserID, fingersTable, true, 0, facesTable, new DataTable());
+                    table.Rows.Add(dwEnrollNumber.ToString(), sName, sPassword, iPrivilege, enabled, sCardNumber, fingersTable, true, 0, facesTable, new DataTable());
                 }
                 else
                 {
@@ -1199,11 +1199,11 @@ namespace ZKUniversalConnector
             }
             try
             {
-                int iSunTimeZone = 0;
-                int iHoliday1 = 0;
-                int iHoliday2 = 1;
-                int iHoliday3 = 2;
-                int iHoliday4 = 3;
+                int iValidHoliday = 0;
+                int iVerifyStyle = 0;
+                int iTimeZone1 = 1;
+                int iTimeZone2 = 2;
+                int iTimeZone3 = 3;
                 StringBuilder sb = new StringBuilder();
 
                 for (int i = 0; i < ids.Count; i++)
@@ -1211,18 +1211,18 @@ namespace ZKUniversalConnector
                     switch (i)
                     {
                         case 0:
-                            iHoliday2 = Convert.ToInt32(ids[i]);
+                            iTimeZone1 = Convert.ToInt32(ids[i]);
                             break;
                         case 1:
-                            iHoliday3 = Convert.ToInt32(ids[i]);
+                            iTimeZone2 = Convert.ToInt32(ids[i]);
                             break;
                         case 2:
-                            iHoliday4 = Convert.ToInt32(ids[i]);
+                            iTimeZone3 = Convert.ToInt32(ids[i]);
                             break;
                     }
                 }
 
-                if (_zk.SSR_SetGroupTZ(_machineNumber, groupId, iHoliday2, iHoliday3, iHoliday4, iSunTimeZone, iHoliday1))
+                if (_zk.SSR_SetGroupTZ(_machineNumber, groupId, iTimeZone1, iTimeZone2, iTimeZone3, iValidHoliday, iVerifyStyle))
                 {
                     _zk.RefreshData(MachineNumber);
                     return true;
@@ -1403,16 +1403,16 @@ namespace ZKUniversalConnector
                         {
                             readFP = _zk.ReadAllTemplate(MachineNumber);
                         }
-                        string sDwEnrollNumber1 = "";
+                        string sEnrollNumber = "";
                         string sName = string.Empty;
                         string sPassword = string.Empty;
                         int iPrivilege = -1;
                         Boolean enabled = false;
-                        string sUserID = "";
-                        while (_zk.SSR_GetAllUserInfo(MachineNumber, out sDwEnrollNumber1, out sName, out sPassword, out iPrivilege, out enabled))
+                        string sCardNumber = "";
+                        while (_zk.SSR_GetAllUserInfo(MachineNumber, out sEnrollNumber, out sName, out sPassword, out iPrivilege, out enabled))
                         {
                             //GET FINGERPRINTS
-                            _zk.GetStrCardNumber(out sUserID);
+                            _zk.GetStrCardNumber(out sCardNumber);
                             DataTable auxFingerTable = AccessUtils.AccessUtils.GenerateFingerTable();
                             if (getFingerPrints)
                             {
@@ -1423,7 +1423,7 @@ namespace ZKUniversalConnector
 		                            int iFlag = 0;
                                     try
                                     {
-                                        if (_zk.GetUserTmpExStr(MachineNumber, sDwEnrollNumber1, i, out iFlag, out tmpData, out tmpLength))
+                                        if (_zk.GetUserTmpExStr(MachineNumber, sEnrollNumber, i, out iFlag, out tmpData, out tmpLength))
                                         {
                                             auxFingerTable.Rows.Add(i, tmpData, tmpLength, new byte[0]);
                                         }
@@ -1440,9 +1440,9 @@ namespace ZKUniversalConnector
                                 string faceData = string.Empty;
                                 int faceLenght = -1;
                                 int faceIndex = 50;
-                                if (_zk.GetUserFaceStr(MachineNumber, sDwEnrollNumber1, faceIndex, ref faceData, ref faceLenght))
+                                if (_zk.GetUserFaceStr(MachineNumber, sEnrollNumber, faceIndex, ref faceData, ref faceLenght))
                                 {
-                                    this.LogMessage("GetUserFaceStr, dwEnrollNumber: " + sDwEnrollNumber1);
+                                    this.LogMessage("GetUserFaceStr, dwEnrollNumber: " + sEnrollNumber);
                                     facesTable.Rows.Add(faceIndex, faceData, faceLenght, new byte[0]);
                                 }
                             }
@@ -1452,14 +1452,14 @@ namespace ZKUniversalConnector
                             if (getPalm)
                             {
                                 List<BioTemplate> bioTempleteList = new List<BioTemplate>();
-                                List<string> list = sta_batchDownloadBioTemplates(8, sDwEnrollNumber1);
+                                List<string> list = BatchDownloadBioTemplates(8, sEnrollNumber);
                                 for (int i = 0; i < list.Count; i++)
                                 {
                                     string[] lines = list[i].Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
                                     for (int k = 1; k < lines.Length; k++)
                                     {
                                         BioTemplate bio = new BioTemplate();
-                                        sta_getBioTemplateFromBuffer(lines[k], ref bio);
+                                        GetBioTemplateFromBuffer(lines[k], ref bio);
                                         bioTempleteList.Add(bio);
                                     }
                                 }
@@ -1469,7 +1469,7 @@ namespace ZKUniversalConnector
                                     palmTable.Rows.Add(biot.template_no_index, biot.template_data, biot.template_data.Length);
                                 }
                             }                            
-                            dtRetVal.Rows.Add(sDwEnrollNumber1, sName, sPassword, iPrivilege, enabled, sUserID, auxFingerTable, true, 0, facesTable, palmTable);
+                            dtRetVal.Rows.Add(sEnrollNumber, sName, sPassword, iPrivilege, enabled, sCardNumber, auxFingerTable, true, 0, facesTable, palmTable);
                         }
                 }
 
@@ -1488,7 +1488,7 @@ namespace ZKUniversalConnector
             }                        
         }
 
-        private void sta_getBioTemplateFromBuffer(string buffer, ref BioTemplate bioTemplate)
+        private void GetBioTemplateFromBuffer(string buffer, ref BioTemplate bioTemplate)
         {
             for (int i = 1; i <= 10; i++)
             {
@@ -1537,10 +1537,10 @@ namespace ZKUniversalConnector
                 buffer = buffer.Substring(buffer.IndexOf(',') + 1);
             }
         }
-        private List<string> sta_batchDownloadBioTemplates(int aBioType, string enrollNumber)
+        private List<string> BatchDownloadBioTemplates(int aBioType, string enrollNumber)
         {
-            int num = 50;
-            int num2 = 2;
+            int batchSize = 50;
+            int progress = 2;
             List<string> list = new List<string>();
 
             string aCriteria;
@@ -1552,67 +1552,67 @@ namespace ZKUniversalConnector
             {
                 aCriteria = string.Format("Pin={0}\tType={1}", enrollNumber, aBioType);
             }
-            int mSSRGetDeviceDataCount = _zk.SSR_GetDeviceDataCount("Pers_Biotemplate", aCriteria, "");
+            int dataCount = _zk.SSR_GetDeviceDataCount("Pers_Biotemplate", aCriteria, "");
 
-            int num3;
+            int bufferFactor;
             switch (aBioType)
             {
                 case 1:
-                    num3 = 1;
+                    bufferFactor = 1;
                     break;
                 case 2:
-                    num3 = 12;
+                    bufferFactor = 12;
                     break;
                 case 7:
-                    num3 = 3;
+                    bufferFactor = 3;
                     break;
                 case 8:
-                    num3 = 6;
+                    bufferFactor = 6;
                     break;
                 default:
-                    num3 = 0;
+                    bufferFactor = 0;
                     break;
             }
             string aBuffer = string.Empty;
-            int num4 = 0;
-            bool flag = true;
+            int bufferSize = 0;
+            bool isDataRead = true;
             int retry = 0;
             while (true)
             {
                 aBuffer = string.Empty;
-                num4 = mSSRGetDeviceDataCount * 3500 * num3;
+                bufferSize = dataCount * 3500 * bufferFactor;
                 string aOptions = string.Empty;
                 try
                 {
-                    flag = _zk.SSR_GetDeviceData(MachineNumber, out aBuffer, num4, "Pers_Biotemplate", "*", aCriteria, aOptions);
+                    isDataRead = _zk.SSR_GetDeviceData(MachineNumber, out aBuffer, bufferSize, "Pers_Biotemplate", "*", aCriteria, aOptions);
                 }
                 catch
                 {
-                    flag = false;
-                    int num6 = 0;
-                    _zk.GetLastError(ref num6);
+                    isDataRead = false;
+                    int errorCode = 0;
+                    _zk.GetLastError(ref errorCode);
                 }
-                if (flag)
+                if (isDataRead)
                 {
                     break;
                 }
-                if (!flag && retry == 2)
+                if (!isDataRead && retry == 2)
                 {
                     break;
                 }
                 retry++;
             }
-            if (flag)
+            if (isDataRead)
             {
                 list.Add(aBuffer);
-                if (list.Count / num >= 0)
+                if (list.Count / batchSize >= 0)
                 {
-                    num2 += num2;
-                    if (num2 >= 90)
+                    progress += progress;
+                    if (progress >= 90)
                     {
-                        num2 = 90;
+                        progress = 90;
                     }
-                    num += 50;
+                    batchSize += 50;
                 }
             }
 
