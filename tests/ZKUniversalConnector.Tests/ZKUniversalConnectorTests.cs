@@ -47,7 +47,7 @@ namespace ZKUniversalConnector.Tests
         }
         #endregion
 
-        #region Jobs
+        #region Operations
         [Fact]
         public void Connect_ReadsBiometricSupport_AndDisconnects_BadAddressFailsLogged()
         {
@@ -304,7 +304,7 @@ namespace ZKUniversalConnector.Tests
         }
 
         [Fact]
-        public void NotSupported_RaisesReadableError_AndReturnsTheFilesValue()
+        public void NotSupported_RaisesReadableError_AndReturnsItsFixedAnswer()
         {
             ZKUniversalConnector connector = Connect();
             List<string> errors = Errors(connector);
@@ -320,7 +320,7 @@ namespace ZKUniversalConnector.Tests
         }
         #endregion
 
-        #region Branches
+        #region Edge cases
         [Fact]
         public void GetUserInfo_IdLongerThanPin2WidthIsNull_UnknownUserIsEmpty()
         {
